@@ -302,7 +302,7 @@ protected void Page_Load(object sender, EventArgs e)
 
                 if (bIsPDF)
                 {
-                    FT.GenericBL.GenericMethods.SendMail(
+                    SendMail(
                         FT.GenericBL.ConfigManager.FORGORPWD_FROM_MAILADDR,
                         toAddressList, FT.GenericBL.ConfigManager.FORGOTPWD_MAIL_SUBJECT, strBody.ToString(),
                         filePaths, true);
@@ -361,7 +361,7 @@ protected void Page_Load(object sender, EventArgs e)
 
                     if (bIsPDF)
                     {
-                        FT.GenericBL.GenericMethods.SendMail(FT.GenericBL.ConfigManager.FORGORPWD_FROM_MAILADDR, toAddressList, FT.GenericBL.ConfigManager.FORGOTPWD_MAIL_SUBJECT, strBody.ToString(), filePaths, true);
+                        SendMail(FT.GenericBL.ConfigManager.FORGORPWD_FROM_MAILADDR, toAddressList, FT.GenericBL.ConfigManager.FORGOTPWD_MAIL_SUBJECT, strBody.ToString(), filePaths, true);
                         hidSubmit.Value = "Y";
                     }
                     else

@@ -1,0 +1,4 @@
+function OpenWindow(strUrl, strName)
+{
+    return window.open(strUrl, strName);
+}
