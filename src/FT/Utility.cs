@@ -1,4 +1,3 @@
-using System;
 using System.Web;
 
 namespace FT
@@ -7,7 +6,7 @@ namespace FT
     {
         private static string UserAgent
         {
-            get { return Convert.ToString(HttpContext.Current.Request.UserAgent); }
+            get { return HttpContext.Current.Request.UserAgent ?? ""; }
         }
 
         public static bool IsMobileDevice()
