@@ -189,7 +189,8 @@ public class PasswordSettingsTests
         Submit("Pass@123", "continue");
         Assert.Contains("<font color='green'>", strPage);
         Assert.DoesNotContain("<script", strPage);
-        Assert.Contains("function OpenWindow(", objClient.GetStringAsync(Site + "JS/Function.js").Result);
+        Send(objClient.GetAsync(Site + "JS/Function.js"));
+        Assert.Contains("function OpenWindow(", strPage);
     }
 
     [Fact]
