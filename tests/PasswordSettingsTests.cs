@@ -221,6 +221,7 @@ public class PasswordSettingsTests
         string strPath = Path.GetTempFileName();
         Assert.True(FT.GenericBL.GenericMethods.GeneratePasswordPdf(strPath, new StringBuilder(File.ReadAllText(Root + "/src/App_Data/SecretQA.xml")), Root + "/src/App_Data/SecretQA_TagMap.xml", ""));
         Assert.Contains("Client Id: %%=CLIENTID=%%", Encoding.ASCII.GetString(new PdfReader(strPath).GetPageContent(1)));
+        Assert.False(FT.GenericBL.GenericMethods.GeneratePasswordPdf(strPath, new StringBuilder("<secretqa><line>A & B</line></secretqa>"), Root + "/src/App_Data/SecretQA_TagMap.xml", ""));
 
         int iErrCode = 0;
         string strErrMsg = "";

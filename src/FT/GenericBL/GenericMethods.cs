@@ -60,6 +60,12 @@ namespace FT.GenericBL
                     }
                     XmlParser.Parse(objDocument, XmlReader.Create(new StringReader(sbXml.ToString())), strTagMapPath);
                 }
+                //the parser closes the document at the template's end, and leaves it open when the XML breaks off
+                if (objDocument.IsOpen())
+                {
+                    FT.LogWriter.WriteLog("GenericMethods", "GeneratePasswordPdf", "The template did not parse: " + strPath);
+                    return false;
+                }
                 return true;
             }
             catch (Exception ex)
