@@ -70,7 +70,7 @@ public class PasswordSettingsTests
         return Directory.GetFiles(Root + "/run/mail/new").OrderBy(File.GetLastWriteTimeUtc).Select(File.ReadAllText).Where(m => m.Contains("\nTo: " + strTo + "\n")).ToArray();
     }
 
-    //logs in, saves a new answer, and checks the green line, the stored row, and the one new mail with its encrypted PDF
+    //logs in, saves a new answer, and checks the green line, the stored row, and the one new mail with its PDF, encrypted when a PAN is given
     string SaveAndCheck(string strUserId, string strPassword, string strName, string strPan)
     {
         string strAnswer = Guid.NewGuid().ToString("N");
@@ -91,10 +91,13 @@ public class PasswordSettingsTests
         Assert.Contains("From: support@ft.test\n", strMail);
         Assert.Contains("Subject: Your secret question and answer\n", strMail);
         Assert.Contains("Dear " + strName + ",", strMail);
-        Assert.Contains("open it with your PAN", strMail);
+        Assert.Equal(strPan != "", strMail.Contains("open it with your PAN"));
         Assert.Contains("content-type: image/gif; name=\"Mails\\\\clientlogo.gif\"", strMail);
         byte[] arrPdf = Convert.FromBase64String(Regex.Match(strMail, "content-type: application/pdf;.*?\n\n([^-]+)", RegexOptions.Singleline).Groups[1].Value);
-        Assert.Throws<BadPasswordException>(() => new PdfReader(arrPdf));
+        if (strPan != "")
+        {
+            Assert.Throws<BadPasswordException>(() => new PdfReader(arrPdf));
+        }
         string strPdf = Encoding.ASCII.GetString(new PdfReader(arrPdf, Encoding.ASCII.GetBytes(strPan)).GetPageContent(1));
         Assert.Contains("Client Id: " + strUserId, strPdf);
         Assert.Contains("Name: " + strName, strPdf);
@@ -122,7 +125,8 @@ public class PasswordSettingsTests
         Assert.EndsWith("Login.aspx", strUrl);
         Assert.Contains("<font color='red'>Invalid user id or password</font>", strPage);
         Send(objClient.GetAsync(Site + "EndUser/frmPWDSettings.aspx"));
-        Assert.DoesNotContain("<option", strPage);
+        Assert.Contains("href=\"../CSS/styles.css\"", strPage);
+        Assert.Contains("-Select-", strPage);
 
         Login("NET01");
         Assert.EndsWith("EndUser/frmPWDSettings.aspx?Login=Y", strUrl);
@@ -142,6 +146,28 @@ public class PasswordSettingsTests
     {
         SaveAndCheck("SAVE01", "Pass@123", "Sara Vel", "ABCPV3456C");
         RefuseAndCheck("NET01", "wrong", "Password provided is incorrect");
+
+        PasswordSettingsTests objOther = new PasswordSettingsTests();
+        Login("SAVE01");
+        objOther.Login("LOGIN01");
+        Thread.Sleep(1000 - DateTime.Now.Millisecond);
+        Parallel.Invoke(() => Submit("Pass@123", "same second"), () => objOther.Submit("Pass@123", "same second"));
+        Assert.Contains("<font color='green'>", strPage);
+        Assert.Contains("<font color='green'>", objOther.strPage);
+
+        //the host restarts the site when Web.config changes and drops the requests that come meanwhile
+        string strConfig = Root + "/src/Web.config", strText = File.ReadAllText(strConfig);
+        File.WriteAllText(strConfig, strText.Replace("\"PDF_PASSWORD_PROTECTION\" value=\"ON\"", "\"PDF_PASSWORD_PROTECTION\" value=\"OFF\""));
+        Thread.Sleep(2000);
+        try
+        {
+            SaveAndCheck("SAVE01", "Pass@123", "Sara Vel", "");
+        }
+        finally
+        {
+            File.WriteAllText(strConfig, strText);
+            Thread.Sleep(2000);
+        }
     }
 
     [Fact]
@@ -182,8 +208,9 @@ public class PasswordSettingsTests
         Assert.StartsWith("<script language=\"javascript\" src=\"../JS/Function.js\" type=\"text/javascript\"></script><script language=\"javascript\" src=\"../JS/Login.js\" type=\"text/javascript\"></script><script>window.location = '../Message.aspx';OpenWindow('../NetNetAllied.aspx','hMainLOGIN01');</script>", strPage);
 
         Login("ODIN01");
+        Send(objClient.GetAsync(Site + "EndUser/frmPWDSettings.aspx?Login=Y&ProxyParams=Name%3DO%27Neil"));
         Submit("Pass@123", "continue");
-        Assert.Contains("<script>window.location.replace('../Message.aspx');OpenWindow('../Trading/NetNet.aspx?','hMainOC101');</script>", strPage);
+        Assert.Contains("<script>window.location.replace('../Message.aspx');OpenWindow('../Trading/NetNet.aspx?Name=O\\u0027Neil','hMainOC101');</script>", strPage);
 
         Send(objClient.GetAsync(Site + "EndUser/frmPWDSettings.aspx"));
         Submit("Pass@123", "continue");
@@ -204,6 +231,13 @@ public class PasswordSettingsTests
         Assert.Contains("-Select-", strPage);
         Send(objClient.GetAsync(Site + "EndUser/frmPWDSettings.aspx?Key=wrong&UserID=NET01&GroupId=G1"));
         Assert.DoesNotContain("<option", strPage);
+        Send(objClient.GetAsync(Site + "EndUser/frmPWDSettings.aspx?Key=" + strSessionId + "&UserID=DIET01&GroupId=G1"));
+        Assert.DoesNotContain("<option", strPage);
+
+        Login("LOGIN01");
+        Send(objClient.GetAsync(Site + "EndUser/frmPWDSettings.aspx?UserID=DIET01&SessionId=wrong"));
+        Submit("Pass@123", "not handed off");
+        Assert.Equal(CommonMethods.Encrypting("not handed off"), Stored("LOGIN01")["sSecretAnswer"]);
     }
 
     [Fact]

@@ -41,11 +41,11 @@ protected void Page_Load(object sender, EventArgs e)
                 strCSS = FT.Utility.IncludeCSS("Grid");
             /*CSS setting based on the request (Desktop/Mobile/.. devices -END  */
 
-            strProduct = Session["Product"].ToString().ToUpper();
+            strProduct = Convert.ToString(Session["Product"]).ToUpper();
             if (Request.QueryString["Key"] != null && Request.QueryString["UserID"] != null)
             {
                 //see if the session id is the same, however it can't be the same since this page is opened in the new tab
-                if (CommonMethods.GetSessionId(Convert.ToString(Session["UserID"]), Request.QueryString["GroupId"].ToString(), 0) == Request.QueryString["Key"].ToString().Trim())
+                if (CommonMethods.GetSessionId(Request.QueryString["UserID"].ToString().Trim(), Request.QueryString["GroupId"].ToString(), 0) == Request.QueryString["Key"].ToString().Trim())
                 {
                     Session["UserID"] = Request.QueryString["UserID"].ToString().Trim();
                     Session["OCSessionId"] = Request.QueryString["Key"].ToString().Trim();
@@ -62,7 +62,7 @@ protected void Page_Load(object sender, EventArgs e)
             {
                 strThruLoginPage = "";
             }
-            if (Request.QueryString["UserID"] != null && Request.QueryString["SessionId"] != null)
+            if (Request.QueryString["UserID"] != null && Request.QueryString["SessionId"] != null && CommonMethods.GetSessionId(Request.QueryString["UserID"].ToString().Trim(), Convert.ToString(Session["GroupId"]), 0) == Request.QueryString["SessionId"].ToString().Trim())
             {
                 Session["UserID"] = Request.QueryString["UserID"].ToString().Trim();
                 Session["OCSessionId"] = Request.QueryString["SessionId"].ToString().Trim();                
@@ -154,7 +154,7 @@ protected void Page_Load(object sender, EventArgs e)
                 strGroupId = Convert.ToString(Session["GroupId"]);
             }
             DateTime currDate = DateTime.Now;
-            string strAttachmentPath = FT.GenericBL.ConfigManager.FORGOTPWD_MAIL_ATTACHMENT_PATH + @"\" + currDate.ToString("yyyyMMdd") + "_" + currDate.ToString("HHmmss") + ".pdf";
+            string strAttachmentPath = FT.GenericBL.ConfigManager.FORGOTPWD_MAIL_ATTACHMENT_PATH + @"\" + strUserId + "_" + currDate.ToString("yyyyMMdd") + "_" + currDate.ToString("HHmmss") + ".pdf";
             dtclient = FT.GenericBL.GenericMethods.GetUserDetails(strUserId, strGroupId);
             
             string strPW = txtPassword.Text.Trim();
@@ -224,8 +224,8 @@ protected void Page_Load(object sender, EventArgs e)
             }
             else
             {
-                strPdfPwd = strSAPAN;
-                isPasswordProtected = true;
+                strPdfPwd = string.Empty;
+                isPasswordProtected = false;
                 filePaths.Add(strAttachmentPath);
             }
 
@@ -540,7 +540,7 @@ protected void btnClear_Click(object sender, EventArgs e)
         {
             Response.Write("<script language=\"javascript\" src=\"" + FT.BasePage.JSFolder + "Function.js\" type=\"text/javascript\"></script>");
             Response.Write("<script language=\"javascript\" src=\"" + FT.BasePage.JSFolder + "Login.js\" type=\"text/javascript\"></script>");
-            string strParams = Convert.ToString(Request.QueryString["ProxyParams"]);
+            string strParams = HttpUtility.JavaScriptStringEncode(Convert.ToString(Request.QueryString["ProxyParams"]));
 
             if (bLoginThroughOdin)
                 Response.Write("<script>window.location.replace('../Message.aspx');OpenWindow('../Trading/NetNet.aspx?" + strParams + "','hMain" + objUser.UserCode + "');</script>");
