@@ -276,7 +276,7 @@ protected void Page_Load(object sender, EventArgs e)
             //for SSO disabled users for SSO enabled and odin users password checking done at the prior step
             iNetNetAUTH.ClsNetNetUtility authentication = new iNetNetAUTH.ClsNetNetUtility(FT.iNetNet.CommonMethods.SetUserInfo(Convert.ToString(this.Session["UserID"])).OMConString);
             string strPasswordCheckResp = authentication.AuthenticateUser(strUserId, txtPassword.Text.Trim(), "", "ODIN", strGroupId, FT.GenericBL.ConfigManager.XPLAZA_ACTIVE_STATUS, 0);
-            strPasswordStatus = GetAtrribute(strPasswordCheckResp, "Message");
+            strPasswordStatus = GetAttribute(strPasswordCheckResp, "Message");
         }
 
         if (strPasswordStatus.Trim() == "Valid Password")
@@ -421,7 +421,7 @@ protected void Page_Load(object sender, EventArgs e)
         return strValue == null ? null : strValue.Replace("'", "''");
     }
 
-private string GetAtrribute(string XMLString, string nodeString)
+private string GetAttribute(string XMLString, string nodeString)
         {
             try
             {
