@@ -10,7 +10,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Text;
 using System.IO;
 using System.Data.SqlClient;
-using System.Configuration;
 using System.Collections.Generic;
 using FT.TradingBL;
 using FT.iNetNet;
