@@ -119,7 +119,7 @@ public class PasswordSettingsTests
     }
 
     [Fact]
-    public void Job1_ViewListsQuestionsStylesheetAndNotRegisteredLine()
+    public void ViewListsQuestionsStylesheetAndNotRegisteredLine()
     {
         Login("NET01", "wrong");
         Assert.EndsWith("Login.aspx", strUrl);
@@ -142,7 +142,7 @@ public class PasswordSettingsTests
     }
 
     [Fact]
-    public void Job2_SaveStoresAndMailsEncryptedPdf()
+    public void SaveStoresAndMailsEncryptedPdf()
     {
         SaveAndCheck("SAVE01", "Pass@123", "Sara Vel", "ABCPV3456C");
         RefuseAndCheck("NET01", "wrong", "Password provided is incorrect");
@@ -171,14 +171,14 @@ public class PasswordSettingsTests
     }
 
     [Fact]
-    public void Job3_OdinPasswordCheckedByChkCore()
+    public void OdinPasswordCheckedByChkCore()
     {
         SaveAndCheck("ODIN01", "Pass@123", "Om Din", "ABCPD5678E");
         RefuseAndCheck("ODIN02", "wrong", "Password provided is incorrect");
     }
 
     [Fact]
-    public void Job4_SsoPasswordCheckedAndAnswerSetAtSsoServer()
+    public void SsoPasswordCheckedAndAnswerSetAtSsoServer()
     {
         string strAnswer = SaveAndCheck("SSO01", "Sso@2468", "Sam Sen", "ABCPS7890G");
         Assert.Contains("\"SSO01\": {\"QuestCode\": \"2\", \"Answer\": \"" + strAnswer + "\"}", File.ReadAllText(Root + "/run/sso.json"));
@@ -186,7 +186,7 @@ public class PasswordSettingsTests
     }
 
     [Fact]
-    public void Job4_SsoServerDownRefusesSsoUserOnly()
+    public void SsoServerDownRefusesSsoUserOnly()
     {
         Process.Start("pkill", "-f stubs/sso.py").WaitForExit();
         try
@@ -201,7 +201,7 @@ public class PasswordSettingsTests
     }
 
     [Fact]
-    public void Job5_ContinueLoginWritesScripts()
+    public void ContinueLoginWritesScripts()
     {
         Login("LOGIN01");
         Submit("Pass@123", "continue");
@@ -221,7 +221,7 @@ public class PasswordSettingsTests
     }
 
     [Fact]
-    public void Job6_HandOffNeedsTheStoredSessionIdAsKey()
+    public void HandOffNeedsTheStoredSessionIdAsKey()
     {
         Login("NET01");
         string strSessionId = objCookies.GetCookies(new Uri(Site))["ASP.NET_SessionId"].Value;
@@ -241,7 +241,7 @@ public class PasswordSettingsTests
     }
 
     [Fact]
-    public void Job7_ClearReloadsThePage()
+    public void ClearReloadsThePage()
     {
         Login("NET01");
         Post("txtSecretAns", "typed", "btnClear", "Clear");
@@ -250,7 +250,7 @@ public class PasswordSettingsTests
     }
 
     [Fact]
-    public void Parts_PdfWithoutPasswordAndDataFetcherFailure()
+    public void PdfWithoutPasswordAndDataFetcherFailure()
     {
         string strPath = Path.GetTempFileName();
         Assert.True(FT.GenericBL.GenericMethods.GeneratePasswordPdf(strPath, new StringBuilder(File.ReadAllText(Root + "/src/App_Data/SecretQA.xml")), Root + "/src/App_Data/SecretQA_TagMap.xml", ""));
